@@ -943,7 +943,7 @@ namespace OMBatch.Model
         {
             if (varType == VarType.VarType_Line)
                 return "line";
-            return varType.ToString();
+            return varType.ToString().Replace("VarType_", "").ToLower();
         }
        
         /// <summary>
