@@ -226,7 +226,7 @@ namespace OMBatch.Controller
 				{
 					if (iOMDocInstance.AppMode != IWorkSpace.AppMode.masterMode)
 					{
-						System.Windows.Forms.MessageBox.Show(ConstIdentifier.NotStartOnlineNotExport);
+						System.Windows.Forms.MessageBox.Show(ConstIdentifier.NotStartOnlineNotImport);
 						return;
 					}
 					uint nStaID = iOMDocInstance.OMOnlinePara.nStaID;
