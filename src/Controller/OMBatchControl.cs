@@ -382,6 +382,7 @@ namespace OMBatch.Controller
 						{
 							int num2 = lists[list];
 							List<uint> nums1 = this.omService.BatchForceVars(list, count, num1, out flag);
+							importPanel.faild |= flag;
 							if (list != null && list.Count > 0)
 							{
 								nums.AddRange(nums1);
