@@ -13,6 +13,7 @@ namespace OMBatch.Controller
         /// </summary>
         public override void Run()
         {
+            Execute(null);
         }
 
         /// <summary>
@@ -29,9 +30,8 @@ namespace OMBatch.Controller
         /// <returns></returns>
         public override bool CanExecute(object param)
         {
-            // Always disabled, so Execute is reachable only when it is called directly. Run does
-            // nothing.
-            return false;
+            // ForceVarsSynchro checks every condition itself and tells the user why it refuses.
+            return true;
         }
 
         /// <summary>
