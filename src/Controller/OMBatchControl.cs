@@ -492,7 +492,7 @@ namespace OMBatch.Controller
 					// .Value and any other element as .Status.
 					if ((refVarEntity.VarPropertyDataType == "real_signal" || refVarEntity.VarPropertyDataType == "int_signal" ? true : refVarEntity.VarPropertyDataType == "bool_signal") && totalVar.Owner.OMBaseList != null && totalVar.Owner.OMBaseList.Count > 0)
 					{
-						if (totalVar != totalVar.Owner.OMBaseList[0])
+						if (totalVar.VarOffset != totalVar.Owner.OMBaseList[0].VarOffset)
 						{
 							str1 = str1 + ".Status";
 						}
