@@ -1,7 +1,6 @@
 // The host's part, and no more: loads a station into the host stand-in, registers the stand-in
 // services, starts the add-in and runs one of its commands as a menu click would.
 using System;
-using System.Windows.Forms;
 using Common.Base;
 using Common.Controller;
 using IAuthorization;
@@ -13,6 +12,7 @@ using IWorkSpace;
 using OM.Model;
 using OMBatch;
 using OMBatch.Controller;
+using OMBatch.Model;
 
 namespace OMBatchHost
 {
@@ -35,7 +35,7 @@ namespace OMBatchHost
                 command.Run();
             else
                 Console.WriteLine("The " + args[1] + " command is not available now.");
-            new OMService().Refresh();
+            OMBatchAppPool.GetInstance().GetIOMService().Refresh();
             return 0;
         }
 
