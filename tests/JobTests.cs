@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using IOM;
 using OM.Model;
 using OMBatch.Controller;
@@ -76,10 +79,14 @@ namespace OMBatch.Tests
             Assert.Equal(new uint[] { 0, 1, 3, 4 }, OMDoc.GetInstance().ForceVars.Keys.OrderBy(k => k));
         }
 
-        [Fact]
-        public void SyncBacksTheMasterUpAndForcesItsValuesOnTheStandby()
+        /// <summary>
+        /// Runs the sync as ForceVarsSynchro does after its question: the worker starts once the
+        /// modal panel is shown. Only the panel's thread may change its controls; close requests
+        /// come while the worker runs, and the panel is let go once the worker has ended.
+        /// </summary>
+        private static ForceVarsSynchroPanel Sync(params string[] settings)
         {
-            Host.Start();
+            Host.Start(settings);
             OMDoc doc = OMDoc.GetInstance();
             ForceVarsSynchro sync = new ForceVarsSynchro
             {
@@ -88,13 +95,59 @@ namespace OMBatch.Tests
                 ope = doc.RootOperator.SorceOperator,
                 OMVarBaseLst = new OMBatchManager().GetOMBasesFromDoc(doc)
             };
-            string backup = Path.Combine(Host.Folder, "root_12_2026_01_31_08_05_00.csv");
-            ForceVarsSynchroPanel panel = new ForceVarsSynchroPanel(sync, backup);
-            typeof(OMBatchControl).GetMethod("SynchroThreadFun", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(OMBatchControl.GetInstance(), new object[] { panel });
-            Assert.Contains("Level,input,real_signal,3.75,Bad,0,Y,3,", File.ReadAllLines(backup));
+            ForceVarsSynchroPanel panel = new ForceVarsSynchroPanel(sync, Path.Combine(Host.Folder, "root_12_2026_01_31_08_05_00.csv"));
+            panel.SynchroThread = new Thread((ParameterizedThreadStart)typeof(OMBatchControl)
+                .GetMethod("SynchroThreadFun", BindingFlags.NonPublic | BindingFlags.Instance)
+                .CreateDelegate(typeof(ParameterizedThreadStart), OMBatchControl.GetInstance()));
+            System.Windows.Forms.Timer ended = new System.Windows.Forms.Timer { Interval = 50 };
+            MethodInfo windowProcedure = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+            ended.Tick += delegate
+            {
+                // WM_CLOSE, as Alt+F4 or a window manager's close box sends it.
+                if (panel.SynchroThread.IsAlive)
+                    windowProcedure.Invoke(panel, new object[] { Message.Create(panel.Handle, 0x10, IntPtr.Zero, IntPtr.Zero) });
+                else
+                    panel.Dispose();
+            };
+            panel.Shown += delegate
+            {
+                panel.SynchroThread.Start(panel);
+                ended.Start();
+            };
+            // The threads that change the panel's controls: the label, the progress list (its
+            // selection follows each new line) and the close button.
+            List<Thread> updaters = new List<Thread>();
+            EventHandler changed = delegate { lock (updaters) updaters.Add(Thread.CurrentThread); };
+            panel.lbl_ForceMode_value.TextChanged += changed;
+            panel.listBox.SelectedIndexChanged += changed;
+            panel.GetCloseBtn().EnabledChanged += changed;
+            panel.ShowDialog();
+            while (!panel.SynchroThread.Join(50))
+                Application.DoEvents();
+            ended.Dispose();
+            Assert.All(updaters, updater => Assert.Same(Thread.CurrentThread, updater));
+            return panel;
+        }
+
+        [Fact]
+        public void SyncBacksTheMasterUpAndForcesItsValuesOnTheStandby()
+        {
+            ForceVarsSynchroPanel panel = Sync();
+            OMDoc doc = OMDoc.GetInstance();
+            Assert.Contains("Level,input,real_signal,3.75,Bad,0,Y,3,", File.ReadAllLines(panel.fileName));
             Assert.Equal(8u, doc.OMOnlinePara.nCPUSlotNum);
             Assert.Equal(new uint[] { 0, 1, 3, 4 }, doc.ForceVars.Keys.OrderBy(k => k));
+            Assert.Equal("主站到从站", panel.lbl_ForceMode_value.Text);
+            Assert.Contains("在线监视启动成功！", panel.listBox.Items.Cast<object>());
+            Assert.True(panel.GetCloseBtn().Enabled);
+        }
+
+        [Fact]
+        public void SyncWithoutRunningMonitoringStillEnablesTheCloseButton()
+        {
+            ForceVarsSynchroPanel panel = Sync("online=FAIL");
+            Assert.True(File.Exists(panel.fileName));
+            Assert.Equal(7u, OMDoc.GetInstance().OMOnlinePara.nCPUSlotNum);
             Assert.True(panel.GetCloseBtn().Enabled);
         }
     }

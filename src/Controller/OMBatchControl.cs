@@ -566,10 +566,11 @@ namespace OMBatch.Controller
 							Name = ConstIdentifier.BatchVarThread
 						}
 					};
-					// The worker thread starts before the modal panel is shown, and the panel
-					// receives its own instance as the parameter. The close button is enabled
-					// again only when the thread finishes, whether it succeeds or throws.
-					forceVarsSynchroPanel.SynchroThread.Start(forceVarsSynchroPanel);
+					// The worker thread starts once the modal panel is shown, so the controls it
+					// updates through Invoke exist, and the panel receives its own instance as the
+					// parameter. The close button is enabled again only when the thread finishes,
+					// whether it succeeds or throws.
+					forceVarsSynchroPanel.Shown += delegate { forceVarsSynchroPanel.SynchroThread.Start(forceVarsSynchroPanel); };
 					forceVarsSynchroPanel.ShowDialog();
 				}
 			}
@@ -597,7 +598,7 @@ namespace OMBatch.Controller
 				int count = forceVarsSynchroPanel.sync.OMVarBaseLst.Count;
 				string empty = "";
 				this.batchManager.SaveBatchVarsToFile(oMBatchVars, forceVarsSynchroPanel.fileName, ref empty);
-				forceVarsSynchroPanel.lbl_ForceMode_value.Text = "主站到从站";
+				forceVarsSynchroPanel.Invoke(new MethodInvoker(delegate { forceVarsSynchroPanel.lbl_ForceMode_value.Text = "主站到从站"; }));
 				IOM.IOMDoc iOMDocInstance = this.omService.GetOMDocInstance(false);
 				if (iOMDocInstance.OnlineResut == OnlineResut.SUCCESS)
 				{
@@ -697,15 +698,15 @@ namespace OMBatch.Controller
 						// monitoring on the master is restarted with the same variable set.
 						this.MessageBoxFun(forceVarsSynchroPanel, iOMDocInstance, batchVarCountMsg, nums);
 					}
-					forceVarsSynchroPanel.GetCloseBtn().Enabled = true;
-					// ExitThread ends the message loop on this worker thread.
-					System.Windows.Forms.Application.ExitThread();
 				}
+				forceVarsSynchroPanel.Invoke(new MethodInvoker(delegate { forceVarsSynchroPanel.GetCloseBtn().Enabled = true; }));
+				// ExitThread ends the message loop on this worker thread.
+				System.Windows.Forms.Application.ExitThread();
 			}
 			catch (Exception exception)
 			{
 				CommonFun.WriteExceptionLog(exception);
-				forceVarsSynchroPanel.GetCloseBtn().Enabled = true;
+				forceVarsSynchroPanel.Invoke(new MethodInvoker(delegate { forceVarsSynchroPanel.GetCloseBtn().Enabled = true; }));
 				System.Windows.Forms.Application.ExitThread();
 			}
 		}
@@ -815,6 +816,13 @@ namespace OMBatch.Controller
 			{
 				if (lstB_ForceProgress != null)
 				{
+					// The sync worker thread calls this too: the list box is then updated on the
+					// thread that owns it.
+					if (lstB_ForceProgress.InvokeRequired)
+					{
+						lstB_ForceProgress.Invoke(new Action<System.Windows.Forms.ListBox, string>(this.ScheduleOptimization), lstB_ForceProgress, message);
+						return;
+					}
 					lstB_ForceProgress.Items.Add(message);
 					// Selecting the last item scrolls the list to it, and clearing the selection
 					// afterwards leaves no item highlighted.

@@ -59,10 +59,15 @@ namespace OMBatch.View
 
         /// <summary>
         /// Runs on every close request, including the one raised by Close in the click handler, so
-        /// this cleanup may run twice.
+        /// this cleanup may run twice. Like the close button, it refuses while the thread runs.
         /// </summary>
         private void ForceVarsSynchroPanel_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (SynchroThread != null && SynchroThread.IsAlive)
+            {
+                e.Cancel = true;
+                return;
+            }
             this.Dispose();
             try
             {
