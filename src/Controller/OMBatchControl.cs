@@ -731,6 +731,12 @@ namespace OMBatch.Controller
 				// Switching back uses the original master slot taken from the sync settings. This
 				// is unlike the swapped slot used for the standby.
 				int num = int.Parse(param.sync.uSlot.ToString());
+				// The stop completes asynchronously, as in SynchroThreadFun: the master is
+				// restarted once the document reports NONE.
+				while (omDoc.OnlineResut != OnlineResut.NONE)
+				{
+					Thread.Sleep(100);
+				}
 				if (omDoc.OnlineResut == OnlineResut.NONE)
 				{
 					bool flag = this.omService.RunForBatch(param.sync.ope, IWorkSpace.AppMode.monitoringMode, num, masterOfffset);
