@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using IOM;
 using OM.Model;
 using OMBatch.Controller;
 using OMBatch.Model;
@@ -81,14 +82,17 @@ namespace OMBatch.Tests
         }
 
         [Fact]
-        public void FailedForcesAreNamedAndMarkThePanelFailed()
+        public void FailedForcesAreNamedAndClosingThePanelStopsMonitoring()
         {
             Host.Start("mode=Simulator", "online=FAIL");
-            ForceVarsImportPanel panel = new ForceVarsImportPanel("");
-            new OMBatchControl().ImportFun(panel, panel.listBox, Host.Csv("Counter,local,int,1,,0,Y,,", "Level,input,real_signal,1.5,Good,0,Y,,"));
+            ForceVarsImportPanel panel = new ForceVarsImportPanel(Host.Csv("Counter,local,int,1,,0,Y,,", "Level,input,real_signal,1.5,Good,0,Y,,"));
+            panel.Show();
             Assert.Equal(new object[] { "批量强制变量3条，成功0条，失败3条。失败变量：", "Counter", "Level.Value", "Level.Status", "" },
                 panel.listBox.Items.Cast<object>());
             Assert.True(panel.faild);
+            // As the title-bar close box does.
+            panel.Close();
+            Assert.Equal(OMStatus.Offline, OMDoc.GetInstance().OMStatus);
         }
     }
 }

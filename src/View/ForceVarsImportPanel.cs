@@ -57,10 +57,18 @@ namespace OMBatch.View
             }
         }
 
+        /// <summary>
+        /// Closing the dialog any other way, such as with the title-bar close box, issues the same
+        /// stop command after a failed import.
+        /// </summary>
         private void ForceVarsImportPanel_FormClosing(object sender, FormClosingEventArgs e)
         {
-            this.Dispose();
-            this.Close();
+            if (faild)
+            {
+                StopCmd cmd = new StopCmd();
+                if (cmd.CanExecute(null))
+                    cmd.Execute(null);
+            }
         }
 
         #region DESIGN
