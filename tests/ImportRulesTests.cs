@@ -52,7 +52,7 @@ namespace OMBatch.Tests
             Host.Start();
             string msg = null;
             Assert.Null(new OMBatchManager().LoadBatchVarsFromFile(OMDoc.GetInstance(), Host.Csv(), ref msg));
-            Assert.Equal("导入空文件或数据不符合格式！\n", msg);
+            Assert.Equal("文件格式非法或无有效强制数据!", msg);
         }
 
         [Fact]

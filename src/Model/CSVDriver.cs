@@ -41,9 +41,8 @@ namespace OMBatch.Model
                 }
                 msg = sb.ToString();
                 sb.Clear();
-                // A file with only a header gives an empty string, which is not "{}", so it still
-                // returns true.
-                if (msg == "{}")
+                // A file with only a header, or an empty file, gives an empty string.
+                if (msg == "")
                 {
                     msg = "文件格式非法或无有效强制数据!";
                     return false;
