@@ -548,6 +548,8 @@ namespace OMBatch.Model
             try
             {
                 List<IOMVarBase> lstOmBase = new List<IOMVarBase>();
+                // The values to write, set on the workspace bases only once the limit checks pass.
+                Dictionary<IOMVarBase, object> writeValues = new Dictionary<IOMVarBase, object>();
                 Dictionary<string, IVarEntity> dicVars = new Dictionary<string, IVarEntity>();
 
                 //收集工作空间变量
@@ -618,9 +620,7 @@ namespace OMBatch.Model
                             batchbase.VarValue = writeVarValue;
 
                             IOMVarBase baseInLst = ((IOMVar)mdlVar.Tag).OMBaseList[i];
-                            // This mutates the workspace base's value before the limit checks
-                            // below, so a later rejection still leaves the values changed.
-                            baseInLst.VarValue = writeVarValue;
+                            writeValues[baseInLst] = writeVarValue;
                             lstOmBase.Add(baseInLst);
                         }
                     }
@@ -647,7 +647,7 @@ namespace OMBatch.Model
                         batchbase.VarValue = writeVarValue;
 
                         IOMVarBase baseInLst = ((IOMVar)mdlVar.Tag).OMBaseList[0];
-                        baseInLst.VarValue = writeVarValue;
+                        writeValues[baseInLst] = writeVarValue;
 
                         lstOmBase.Add(baseInLst);
                     }
@@ -680,6 +680,7 @@ namespace OMBatch.Model
                 // note above.
                 foreach (IOMVarBase omVarBase in lstOmBase)
                 {
+                    omVarBase.VarValue = writeValues[omVarBase];
                     IOMVarBase omVarBase1 = new OM.Model.OMVarBase();
                     omVarBase1.VarFullName = omVarBase.VarFullName;
                     omVarBase1.VarOffset = omVarBase.VarOffset;
