@@ -460,20 +460,19 @@ namespace OMBatch.Model
             List<OMBatchVar> lstBatchVar = new List<OMBatchVar>();
             if (omDoc.RootOperator != null)
             {
-                // The cast result vmdl is used before its null check, so a non-IVarEntity entry in
-                // Vars throws at this point.
+                // Entries in Vars that are not variable entities are skipped.
                 foreach (IModel mdl in omDoc.RootOperator.OperatorInstance.Vars)//得到根目录的变量
                 {
                     IVarEntity vmdl = mdl as IVarEntity;
+                    if (vmdl == null)
+                        continue;
                     OMBatchVar batchvar = new OMBatchVar();
                     batchvar.Name = mdl.Name;
                     batchvar.VarType = vmdl.VarEntityType;
                     batchvar.DataType = vmdl.VarPropertyDataType;
 
-                    // Contains uses the default reference equality on OMBatchVar, and each
-                    // batchvar is a new instance, so this check never removes entries with
-                    // duplicate names.
-                    if (vmdl != null && !lstBatchVar.Contains(batchvar))//筛选同名问题
+                    // Only the first entry of each name is kept.
+                    if (vmdl != null && !lstBatchVar.Exists(v => v.Name == batchvar.Name))//筛选同名问题
                         lstBatchVar.Add(batchvar);
                 }
             }
