@@ -879,6 +879,12 @@ namespace OMBatch.Model
         public bool SaveBatchVarsToFile(List<OMBatchVar> lstBatchVar, string filePath, ref string msg)
         {
             string content = GetContentFromBatchVars(lstBatchVar);
+            // An empty content means that building it failed: even no variables give a header.
+            if (content == "")
+            {
+                msg = "无法保存CSV文件!";
+                return false;
+            }
             try
             {
                 if (csvDriver == null)
