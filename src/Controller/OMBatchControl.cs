@@ -416,6 +416,10 @@ namespace OMBatch.Controller
 						{
 							listBox.Items.Add(str1);
 						}
+						if (!string.IsNullOrEmpty(empty))
+						{
+							listBox.Items.Add(empty);
+						}
 						listBox.Items.Add("");
 					}
 					else
