@@ -178,7 +178,7 @@ namespace OMBatch.Controller
 							{
 								foreach (IOMVar iOMVar in iOMVars)
 								{
-									this.OutputService.ActivatePanel(OutputType.ORTTimeTool_TRACE);
+									this.OutputService.ActivatePanel(OutputType.ORTSim_DEBUG);
 									this.OutputService.SendOutputMessage("不支持导出" + iOMVar.RefVarEntity.VarPropertyDataType + "类型变量:" + iOMVar.RefVarEntity.Name);
 								}
 							}
