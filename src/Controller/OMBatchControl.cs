@@ -121,6 +121,7 @@ namespace OMBatch.Controller
 											return;
 										}
 										System.Windows.Forms.MessageBox.Show(string.Concat(ConstIdentifier.ForcedCariableExportFail, empty));
+										this.OutputService.SendOutputMessage(ConstIdentifier.ForcedCariableExportFail);
 									}
 									else
 									{
@@ -195,6 +196,7 @@ namespace OMBatch.Controller
 								return;
 							}
 							System.Windows.Forms.MessageBox.Show(string.Concat(ConstIdentifier.ForcedCariableExportFail, empty1));
+							this.OutputService.SendOutputMessage(ConstIdentifier.ForcedCariableExportFail);
 						}
 						else
 						{
@@ -202,7 +204,6 @@ namespace OMBatch.Controller
 						}
 					}
 				}
-				this.OutputService.SendOutputMessage(ConstIdentifier.ForcedCariableExportFail);
 			}
 			catch (Exception exception)
 			{
