@@ -545,7 +545,7 @@ namespace OMBatch.Controller
 						System.Windows.Forms.MessageBox.Show(ConstIdentifier.NotMasterNotSynchro);
 					}
 				}
-				else if (iOMDocInstance.ForceVars.Count < 0)
+				else if (iOMDocInstance.ForceVars.Count <= 0)
 				{
 					System.Windows.Forms.MessageBox.Show(ConstIdentifier.NoVarNotSynchro);
 				}
