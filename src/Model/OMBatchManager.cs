@@ -17,7 +17,6 @@ using IVariable;
 using IDataType;
 using OMBatch.Model;
 using DataType = OMCCComLib.DataType;
-using OMCCComLib;
 
 namespace OMBatch.Model
 {
@@ -169,7 +168,6 @@ namespace OMBatch.Model
                     // continues on the same line.
                     try
                     {
-                        long offset0 = bVar.varBaselst[0].VarOffset;
                         sb.Append(bVar.varBaselst[0].VarOffset).AppendLine(",");
                     }
                     catch (Exception)
@@ -602,9 +600,6 @@ namespace OMBatch.Model
                         for (int i = 0; i < batchVar.varBaselst.Count; i++)
                         {
                             OMBatchVarBase batchbase = batchVar.varBaselst[i];
-                            string varName = ((IOMVar)mdlVar.Tag).OMBaseList[i].VarFullName;
-                            DataType dtype = CheckIsComlibDtatype(batchVar.DataType);//转换枚举类型
-                            OMVarType writeVarStatus = batchbase.OMVarType;
                             object writeVarValue = batchbase.VarValue;
                             //注意：使用旧偏移量
                             uint offsect = ((IOMVar)mdlVar.Tag).OMBaseList[i].VarOffset;
@@ -613,8 +608,6 @@ namespace OMBatch.Model
                                 continue;
                             }
                            
-                            IOMService omService = OMBatchAppPool.GetInstance().GetIOMService();
-                            
                             batchbase.VarOffset = offsect;
                             batchbase.VarValue = writeVarValue;
 
@@ -626,9 +619,6 @@ namespace OMBatch.Model
                     else
                     {
                         OMBatchVarBase batchbase = batchVar.varBaselst[0];
-                        string varName = batchVar.Name;         //变量块的变量名
-                        DataType dtype = CheckIsComlibDtatype(batchVar.DataType);//转换枚举类型
-                        OMVarType writeVarStatus = batchbase.OMVarType;
                         object writeVarValue = batchbase.VarValue;
 
                         //注意：使用旧偏移量
@@ -639,8 +629,6 @@ namespace OMBatch.Model
                         {
                             continue;
                         }
-
-                        IOMService omService = OMBatchAppPool.GetInstance().GetIOMService();
 
                         batchbase.VarOffset = offsect;
                         batchbase.VarValue = writeVarValue;
@@ -768,7 +756,6 @@ namespace OMBatch.Model
                 {
                     value = value.Replace("E", ".0E");
                 }
-                float temp = 0;
                 try
                 {
                     
@@ -1015,7 +1002,6 @@ namespace OMBatch.Model
             try
             {
                 List<OMBatchVar> lstBatchVars = new List<OMBatchVar>();
-                lstBatchVars = new List<OMBatchVar>();
                 List<string> lstNames = new List<string>();
                 while (lstBatchVarsTemp.Count > 0)
                 {
