@@ -343,8 +343,8 @@ namespace OMBatch.Controller
 					this.omService.InitialOMVars(iOMDocInstance.RootOperator.OperatorInstance);
 					this.OutputService.SendOutputMessage("正在初始化监视变量..");
 					string empty1 = "";
-					List<IOMVarBase> rapidFigures = this.batchManager.PaserBatchVarToOMBase(oMBatchVars, iOMDocInstance, ref empty1);
-					if (rapidFigures != null && oMBatchVars != null && oMBatchVars.Count > 0)
+					List<IOMVarBase> parsedBases = this.batchManager.PaserBatchVarToOMBase(oMBatchVars, iOMDocInstance, ref empty1);
+					if (parsedBases != null && oMBatchVars != null && oMBatchVars.Count > 0)
 					{
 						this.OutputService.SendOutputMessage("正在强制变量....");
 						List<uint> nums = new List<uint>();
@@ -590,7 +590,7 @@ namespace OMBatch.Controller
 			ForceVarsSynchroPanel forceVarsSynchroPanel = para as ForceVarsSynchroPanel;
 			try
 			{
-				this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "正在缓存强制变量数据！");
+				this.AddProgressMessage(forceVarsSynchroPanel.listBox, "正在缓存强制变量数据！");
 				// Any existing backup at this path is deleted, and the master's forced variables
 				// are written to it before monitoring is switched.
 				CommonFun.DeleteTmpFile(forceVarsSynchroPanel.fileName);
@@ -617,7 +617,7 @@ namespace OMBatch.Controller
 						System.Windows.Forms.Application.DoEvents();
 						if (iOMDocInstance.OnlineResut == OnlineResut.NONE)
 						{
-							this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "正在启动从站在线监视！");
+							this.AddProgressMessage(forceVarsSynchroPanel.listBox, "正在启动从站在线监视！");
 							int num = 0;
 							if (forceVarsSynchroPanel.sync.uSlot == 7)
 							{
@@ -638,12 +638,12 @@ namespace OMBatch.Controller
 									System.Windows.Forms.Application.DoEvents();
 									if (iOMDocInstance.OnlineResut == OnlineResut.SUCCESS)
 									{
-										this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "在线监视启动成功！");
+										this.AddProgressMessage(forceVarsSynchroPanel.listBox, "在线监视启动成功！");
 										break;
 									}
 									else if (iOMDocInstance.OnlineResut == OnlineResut.FAIL)
 									{
-										this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "在线监视启动失败！");
+										this.AddProgressMessage(forceVarsSynchroPanel.listBox, "在线监视启动失败！");
 										break;
 									}
 								}
@@ -651,7 +651,7 @@ namespace OMBatch.Controller
 							}
 							else
 							{
-								this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "在线监视启动失败！");
+								this.AddProgressMessage(forceVarsSynchroPanel.listBox, "在线监视启动失败！");
 								break;
 							}
 						}
@@ -663,15 +663,15 @@ namespace OMBatch.Controller
 					// forcing starts.
 					if (iOMDocInstance.OnlineResut == OnlineResut.SUCCESS)
 					{
-						this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "初始化监视变量!");
+						this.AddProgressMessage(forceVarsSynchroPanel.listBox, "初始化监视变量!");
 						Thread.Sleep(300);
-						this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "获取从站强制变量!");
+						this.AddProgressMessage(forceVarsSynchroPanel.listBox, "获取从站强制变量!");
 						Thread.Sleep(300);
-						this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "清除从站强制变量!");
+						this.AddProgressMessage(forceVarsSynchroPanel.listBox, "清除从站强制变量!");
 						Thread.Sleep(1000);
 						this.omService.BatchUnForceVars();
 						Thread.Sleep(2000);
-						this.ScheduleOptimization(forceVarsSynchroPanel.listBox, "开始同步强制数据！");
+						this.AddProgressMessage(forceVarsSynchroPanel.listBox, "开始同步强制数据！");
 						bool flag1 = false;
 						// The batch variables were built from the master before the switch. They
 						// are copied into a fresh list and parsed against the document, which now
@@ -684,14 +684,14 @@ namespace OMBatch.Controller
 							}
 							List<uint> nums1 = new List<uint>();
 							string empty1 = "";
-							List<IOMVarBase> rapidFigures = this.batchManager.PaserBatchVarToOMBase(oMBatchVars1, iOMDocInstance, ref empty1);
-							if (rapidFigures != null && rapidFigures.Count > 0)
+							List<IOMVarBase> parsedBases = this.batchManager.PaserBatchVarToOMBase(oMBatchVars1, iOMDocInstance, ref empty1);
+							if (parsedBases != null && parsedBases.Count > 0)
 							{
 								// Passing 0 for total and start sends the whole list as one call
 								// instead of the counted batches used by import. flag1 being true
 								// means the network failed, and the count message is replaced
 								// below.
-								nums1 = this.omService.BatchForceVars(rapidFigures, 0, 0, out flag1);
+								nums1 = this.omService.BatchForceVars(parsedBases, 0, 0, out flag1);
 							}
 						}
 						string batchVarCountMsg = this.GetBatchVarCountMsg(count);
@@ -722,16 +722,16 @@ namespace OMBatch.Controller
 			// The prompt must run on the UI dispatcher because this method is called from the
 			// worker thread. Invoke blocks until the user answers, so bMain is set before it is
 			// read below.
-			System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new OMBatchControl.delegateRefreshViews(this.FreshViews));
+			System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new OMBatchControl.delegateAskSwitchToMaster(this.AskSwitchToMaster));
 			if (!this.bMain)
 			{
-				this.ScheduleOptimization(param.listBox, msg);
-				this.ScheduleOptimization(param.listBox, "");
+				this.AddProgressMessage(param.listBox, msg);
+				this.AddProgressMessage(param.listBox, "");
 				return;
 			}
 			else
 			{
-				this.ScheduleOptimization(param.listBox, "停止从站监视，切换到主站!");
+				this.AddProgressMessage(param.listBox, "停止从站监视，切换到主站!");
 				this.omService.StopForBatch(IWorkSpace.AppMode.monitoringMode);
 				// Switching back uses the original master slot taken from the sync settings. This
 				// is unlike the swapped slot used for the standby.
@@ -745,7 +745,7 @@ namespace OMBatch.Controller
 				if (omDoc.OnlineResut == OnlineResut.NONE)
 				{
 					bool flag = this.omService.RunForBatch(param.sync.ope, IWorkSpace.AppMode.monitoringMode, num, masterOfffset);
-					this.ScheduleOptimization(param.listBox, "正在启动主站在线监视...");
+					this.AddProgressMessage(param.listBox, "正在启动主站在线监视...");
 				}
 				// Polls once a second until the master reports SUCCESS or FAIL. There is no
 				// timeout.
@@ -754,23 +754,23 @@ namespace OMBatch.Controller
 					Thread.Sleep(1000);
 					if (omDoc.OnlineResut == OnlineResut.SUCCESS)
 					{
-						this.ScheduleOptimization(param.listBox, "启动主站在线监视完成！");
-						this.ScheduleOptimization(param.listBox, msg);
-						this.ScheduleOptimization(param.listBox, "");
+						this.AddProgressMessage(param.listBox, "启动主站在线监视完成！");
+						this.AddProgressMessage(param.listBox, msg);
+						this.AddProgressMessage(param.listBox, "");
 						break;
 					}
 					else if (omDoc.OnlineResut == OnlineResut.FAIL)
 					{
-						this.ScheduleOptimization(param.listBox, "启动主站在线监视失败！");
-						this.ScheduleOptimization(param.listBox, msg);
-						this.ScheduleOptimization(param.listBox, "");
+						this.AddProgressMessage(param.listBox, "启动主站在线监视失败！");
+						this.AddProgressMessage(param.listBox, msg);
+						this.AddProgressMessage(param.listBox, "");
 						break;
 					}
 				}
 			}
 		}
 
-		private void FreshViews()
+		private void AskSwitchToMaster()
 		{
 			DialogResult dialogResult = System.Windows.Forms.MessageBox.Show("变量同步完成，切换到主站?", "提示", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
 			if (dialogResult == DialogResult.No)
@@ -821,7 +821,7 @@ namespace OMBatch.Controller
 			return empty;
 		}
 
-		public void ScheduleOptimization(System.Windows.Forms.ListBox lstB_ForceProgress, string message)
+		public void AddProgressMessage(System.Windows.Forms.ListBox lstB_ForceProgress, string message)
 		{
 			try
 			{
@@ -831,7 +831,7 @@ namespace OMBatch.Controller
 					// thread that owns it.
 					if (lstB_ForceProgress.InvokeRequired)
 					{
-						lstB_ForceProgress.Invoke(new Action<System.Windows.Forms.ListBox, string>(this.ScheduleOptimization), lstB_ForceProgress, message);
+						lstB_ForceProgress.Invoke(new Action<System.Windows.Forms.ListBox, string>(this.AddProgressMessage), lstB_ForceProgress, message);
 						return;
 					}
 					lstB_ForceProgress.Items.Add(message);
@@ -849,6 +849,6 @@ namespace OMBatch.Controller
 			}
 		}
 
-		private delegate void delegateRefreshViews();
+		private delegate void delegateAskSwitchToMaster();
 	}
 }
