@@ -81,11 +81,9 @@ namespace OMBatch.Controller
 								saveFileDialog.InitialDirectory = this.GetOpenFilePath();
 								saveFileDialog.Filter = "Csv File(*.csv)|*.csv";
 								saveFileDialog.RestoreDirectory = true;
-								string str = "_root_" + nStaID + ".csv";
-								saveFileDialog.FileName = str;
+								saveFileDialog.FileName = "_root_" + nStaID + ".csv";
 								if (saveFileDialog.ShowDialog() == DialogResult.OK)
 								{
-									string[] strArrays = saveFileDialog.FileName.Split(new char[] { '\\' });
 									// The chosen path must still contain the default name
 									// "_root_<station id>.csv". Import checks the same pattern, so
 									// a renamed file could not be imported back.
@@ -95,7 +93,7 @@ namespace OMBatch.Controller
 										List<IOM.IOMVarBase> omBasesFromDoc = batchManager.GetOMBasesFromDoc(iOMDocInstance);
 										List<IOMVar> lstNotInclude = new List<IOMVar>();
 										List<OMBatchVar> oMBatchVars = batchManager.PaserOMBaseToBatchVar(omBasesFromDoc, lstNotInclude);
-										string empty = "";
+										string msg = "";
 										// Variables of unsupported types are left out of the file.
 										// Each one is reported on the output panel rather than
 										// stopping the export.
@@ -113,14 +111,13 @@ namespace OMBatch.Controller
 											this.OutputService.SendOutputMessage(ConstIdentifier.UnNeedExportVars);
 											return;
 										}
-										bool flag = this.batchManager.SaveBatchVarsToFile(oMBatchVars, saveFileDialog.FileName, ref empty);
-										if (flag)
+										if (this.batchManager.SaveBatchVarsToFile(oMBatchVars, saveFileDialog.FileName, ref msg))
 										{
 											System.Windows.Forms.MessageBox.Show(ConstIdentifier.ForcedCariableExportSuccess);
 											this.OutputService.SendOutputMessage(ConstIdentifier.ForcedCariableExportSuccess);
 											return;
 										}
-										System.Windows.Forms.MessageBox.Show(string.Concat(ConstIdentifier.ForcedCariableExportFail, empty));
+										System.Windows.Forms.MessageBox.Show(string.Concat(ConstIdentifier.ForcedCariableExportFail, msg));
 										this.OutputService.SendOutputMessage(ConstIdentifier.ForcedCariableExportFail);
 									}
 									else
@@ -154,48 +151,46 @@ namespace OMBatch.Controller
 				}
 				else if (iOMDocInstance.ForceVars.Count > 0 && iOMDocInstance.ForceVars.Count <= ConstIdentifier.BatchVarOnceMaxCount && System.Windows.Forms.MessageBox.Show(ConstIdentifier.IsExportCompulsoryVar, ConstIdentifier.SystemHints, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 				{
-					uint uint32 = iOMDocInstance.OMOnlinePara.nStaID;
+					uint nStaID = iOMDocInstance.OMOnlinePara.nStaID;
 					if (iOMDocInstance.RootOperator != null)
 					{
 						batchManager.forceVarsExport.curProjectName = iOMDocInstance.RootOperator.SorceOperator.FilePath;
 					}
-					System.Windows.Forms.SaveFileDialog saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
-					saveFileDialog1.InitialDirectory = this.GetOpenFilePath();
-					saveFileDialog1.Filter = "Csv File(*.csv)|*.csv";
-					saveFileDialog1.RestoreDirectory = true;
-					string str1 = "_root_" + uint32 + ".csv";
-					saveFileDialog1.FileName = str1;
-					if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+					System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
+					saveFileDialog.InitialDirectory = this.GetOpenFilePath();
+					saveFileDialog.Filter = "Csv File(*.csv)|*.csv";
+					saveFileDialog.RestoreDirectory = true;
+					saveFileDialog.FileName = "_root_" + nStaID + ".csv";
+					if (saveFileDialog.ShowDialog() == DialogResult.OK)
 					{
-						string[] strArrays1 = saveFileDialog1.FileName.Split(new char[] { '\\' });
-						if (saveFileDialog1.FileName.Contains("_root_" + uint32 + ".csv"))
+						if (saveFileDialog.FileName.Contains("_root_" + nStaID + ".csv"))
 						{
-							batchManager.forceVarsExport.ExportFileName = saveFileDialog1.FileName;
-							List<IOM.IOMVarBase> iOMVarBases = batchManager.GetOMBasesFromDoc(iOMDocInstance);
-							List<IOMVar> iOMVars = new List<IOMVar>();
-							List<OMBatchVar> oMBatchVars1 = batchManager.PaserOMBaseToBatchVar(iOMVarBases, iOMVars);
-							string empty1 = "";
-							if (iOMVars.Count > 0)
+							batchManager.forceVarsExport.ExportFileName = saveFileDialog.FileName;
+							List<IOM.IOMVarBase> omBasesFromDoc = batchManager.GetOMBasesFromDoc(iOMDocInstance);
+							List<IOMVar> lstNotInclude = new List<IOMVar>();
+							List<OMBatchVar> oMBatchVars = batchManager.PaserOMBaseToBatchVar(omBasesFromDoc, lstNotInclude);
+							string msg = "";
+							if (lstNotInclude.Count > 0)
 							{
-								foreach (IOMVar iOMVar in iOMVars)
+								foreach (IOMVar notIncludedVar in lstNotInclude)
 								{
 									this.OutputService.ActivatePanel(OutputType.ORTSim_DEBUG);
-									this.OutputService.SendOutputMessage("不支持导出" + iOMVar.RefVarEntity.VarPropertyDataType + "类型变量:" + iOMVar.RefVarEntity.Name);
+									this.OutputService.SendOutputMessage("不支持导出" + notIncludedVar.RefVarEntity.VarPropertyDataType + "类型变量:" + notIncludedVar.RefVarEntity.Name);
 								}
 							}
-							if (oMBatchVars1.Count <= 0)
+							if (oMBatchVars.Count <= 0)
 							{
 								System.Windows.Forms.MessageBox.Show(ConstIdentifier.UnNeedExportVars);
 								this.OutputService.SendOutputMessage(ConstIdentifier.UnNeedExportVars);
 								return;
 							}
-							if (this.batchManager.SaveBatchVarsToFile(oMBatchVars1, saveFileDialog1.FileName, ref empty1))
+							if (this.batchManager.SaveBatchVarsToFile(oMBatchVars, saveFileDialog.FileName, ref msg))
 							{
 								System.Windows.Forms.MessageBox.Show(ConstIdentifier.ForcedCariableExportSuccess);
 								this.OutputService.SendOutputMessage(ConstIdentifier.ForcedCariableExportSuccess);
 								return;
 							}
-							System.Windows.Forms.MessageBox.Show(string.Concat(ConstIdentifier.ForcedCariableExportFail, empty1));
+							System.Windows.Forms.MessageBox.Show(string.Concat(ConstIdentifier.ForcedCariableExportFail, msg));
 							this.OutputService.SendOutputMessage(ConstIdentifier.ForcedCariableExportFail);
 						}
 						else
