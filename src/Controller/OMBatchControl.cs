@@ -225,7 +225,6 @@ namespace OMBatch.Controller
 						System.Windows.Forms.MessageBox.Show(ConstIdentifier.NotStartOnlineNotImport);
 						return;
 					}
-					uint nStaID = iOMDocInstance.OMOnlinePara.nStaID;
 					System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
 					openFileDialog.Filter = "Csv File(*.csv)|*.csv";
 					openFileDialog.InitialDirectory = this.GetOpenFilePath();
@@ -253,17 +252,17 @@ namespace OMBatch.Controller
 				}
 				else if (this.UnForceAllConfirmationForUser())
 				{
-					uint num = iOMDocInstance.OMOnlinePara.nStaID;
-					System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
-					openFileDialog1.Filter = "Csv File(*.csv)|*.csv";
-					openFileDialog1.InitialDirectory = this.GetOpenFilePath();
-					openFileDialog1.RestoreDirectory = true;
-					openFileDialog1.FilterIndex = 1;
-					if (openFileDialog1.ShowDialog() == DialogResult.OK)
+					uint nStaID = iOMDocInstance.OMOnlinePara.nStaID;
+					System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
+					openFileDialog.Filter = "Csv File(*.csv)|*.csv";
+					openFileDialog.InitialDirectory = this.GetOpenFilePath();
+					openFileDialog.RestoreDirectory = true;
+					openFileDialog.FilterIndex = 1;
+					if (openFileDialog.ShowDialog() == DialogResult.OK)
 					{
-						if (openFileDialog1.FileName.Contains("_root_" + num + ".csv"))
+						if (openFileDialog.FileName.Contains("_root_" + nStaID + ".csv"))
 						{
-							ImportThreadFun(openFileDialog1.FileName);
+							ImportThreadFun(openFileDialog.FileName);
 						}
 						else
 						{
@@ -323,65 +322,64 @@ namespace OMBatch.Controller
 			try
 			{
 				IOM.IOMDoc iOMDocInstance = this.omService.GetOMDocInstance(false);
-				string empty = string.Empty;
+				string batchMsg = string.Empty;
 				this.OutputService.ActivatePanel(OutputType.ORTSim_DEBUG);
 				this.OutputService.SendOutputMessage("正在加载数据文件");
-				string str = null;
+				string loadMsg = null;
 				// A null error string means the file loaded. Any error text is split on newlines
 				// and listed line by line instead.
-				List<OMBatchVar> oMBatchVars = this.batchManager.LoadBatchVarsFromFile(iOMDocInstance, strFileName, ref str);
-				if (str == null)
+				List<OMBatchVar> oMBatchVars = this.batchManager.LoadBatchVarsFromFile(iOMDocInstance, strFileName, ref loadMsg);
+				if (loadMsg == null)
 				{
 					this.OutputService.SendOutputMessage("正在解析数据文件..");
 					// The monitoring variables are initialised from the root operator before
 					// parsing, so the names in the file can resolve to offsets.
 					this.omService.InitialOMVars(iOMDocInstance.RootOperator.OperatorInstance);
 					this.OutputService.SendOutputMessage("正在初始化监视变量..");
-					string empty1 = "";
-					List<IOMVarBase> parsedBases = this.batchManager.PaserBatchVarToOMBase(oMBatchVars, iOMDocInstance, ref empty1);
+					string parseMsg = "";
+					List<IOMVarBase> parsedBases = this.batchManager.PaserBatchVarToOMBase(oMBatchVars, iOMDocInstance, ref parseMsg);
 					if (parsedBases != null && oMBatchVars != null && oMBatchVars.Count > 0)
 					{
 						this.OutputService.SendOutputMessage("正在强制变量....");
-						List<uint> nums = new List<uint>();
-						List<IOMVarBase> oMVarBases = new List<IOMVarBase>();
-						bool flag = false;
+						List<uint> failedOffsets = new List<uint>();
+						List<IOMVarBase> allBases = new List<IOMVarBase>();
+						bool linkFailed = false;
 						// Each parsed batch is keyed by its own list instance and mapped to the
 						// delay in seconds that GetNextBatchForceVars returned for it. Dictionary
 						// enumeration then replays the batches in the order they were added.
-						Dictionary<List<IOMVarBase>, int> lists = new Dictionary<List<IOMVarBase>, int>();
+						Dictionary<List<IOMVarBase>, int> batchDelays = new Dictionary<List<IOMVarBase>, int>();
 						// GetNextBatchForceVars takes items from oMBatchVars by ref, and the loop
 						// ends only once it is empty. The document is fetched again each round
 						// with true before every batch is built.
 						while (oMBatchVars.Count > 0)
 						{
-							List<OMBatchVar> oMBatchVars1 = new List<OMBatchVar>();
-							int num = 0;
-							string empty2 = "";
+							int delay = 0;
+							string delayVarName = "";
 							iOMDocInstance = this.omService.GetOMDocInstance(true);
-							List<OMBatchVar> nextBatchForceVars = this.batchManager.GetNextBatchForceVars(iOMDocInstance, ref oMBatchVars, ref num, ref empty2);
+							List<OMBatchVar> nextBatchForceVars = this.batchManager.GetNextBatchForceVars(iOMDocInstance, ref oMBatchVars, ref delay, ref delayVarName);
 							if (nextBatchForceVars != null)
 							{
-								List<IOMVarBase> iOMVarBases = this.batchManager.PaserBatchVarToOMBase(nextBatchForceVars, iOMDocInstance, ref empty);
-								if (iOMVarBases != null && iOMVarBases.Count > 0)
+								List<IOMVarBase> batchBases = this.batchManager.PaserBatchVarToOMBase(nextBatchForceVars, iOMDocInstance, ref batchMsg);
+								if (batchBases != null && batchBases.Count > 0)
 								{
-									lists.Add(iOMVarBases, num);
-									oMVarBases.AddRange(iOMVarBases);
+									batchDelays.Add(batchBases, delay);
+									allBases.AddRange(batchBases);
 								}
 							}
 						}
-						// The total and the running start index (num1) are passed with every
+						// The total and the running start index are passed with every
 						// batch. This lets the service relate each batch to the whole run: with
 						// batches of 50 and 30, the starts are 0 and 50 and the total is 80.
-						int count = oMVarBases.Count;
-						int num1 = 0;
-						foreach (List<IOMVarBase> list in lists.Keys)
+						int total = allBases.Count;
+						int start = 0;
+						foreach (List<IOMVarBase> batch in batchDelays.Keys)
 						{
-							int num2 = lists[list];
-							List<uint> nums1 = this.omService.BatchForceVars(list, count, num1, out flag);
-							importPanel.faild |= flag;
-							if (list != null && list.Count > 0)
+							int delay = batchDelays[batch];
+							List<uint> failed = this.omService.BatchForceVars(batch, total, start, out linkFailed);
+							importPanel.faild |= linkFailed;
+							if (batch != null && batch.Count > 0)
 							{
-								nums.AddRange(nums1);
+								failedOffsets.AddRange(failed);
 							}
 							// The app mode is checked after each batch, because leaving monitoring
 							// or master mode mid-run aborts the import and closes the panel.
@@ -393,11 +391,11 @@ namespace OMBatch.Controller
 							}
 							// Waits the delay attached to this batch before the next one. It runs
 							// on the calling thread.
-							if (num2 > 0)
+							if (delay > 0)
 							{
-								Thread.Sleep(num2 * 1000);
+								Thread.Sleep(delay * 1000);
 							}
-							num1 += list.Count;
+							start += batch.Count;
 						}
 						if (iOMDocInstance.AppMode != IWorkSpace.AppMode.monitoringMode && iOMDocInstance.AppMode != IWorkSpace.AppMode.masterMode)
 						{
@@ -407,22 +405,22 @@ namespace OMBatch.Controller
 						}
 						// The service returns offsets that failed to force. They are matched back
 						// to names for the result list.
-						List<string> failedVarsInfo = this.GetFailedVarsInfo(oMVarBases, nums);
-						foreach (string str1 in failedVarsInfo)
+						List<string> failedVarsInfo = this.GetFailedVarsInfo(allBases, failedOffsets);
+						foreach (string info in failedVarsInfo)
 						{
-							listBox.Items.Add(str1);
+							listBox.Items.Add(info);
 						}
-						if (!string.IsNullOrEmpty(empty))
+						if (!string.IsNullOrEmpty(batchMsg))
 						{
-							listBox.Items.Add(empty);
+							listBox.Items.Add(batchMsg);
 						}
 						listBox.Items.Add("");
 					}
 					else
 					{
-						if (!string.IsNullOrEmpty(empty1))
+						if (!string.IsNullOrEmpty(parseMsg))
 						{
-							listBox.Items.Add(empty1);
+							listBox.Items.Add(parseMsg);
 						}
 						listBox.Items.Add("导入强制变量结束");
 					}
@@ -433,21 +431,20 @@ namespace OMBatch.Controller
 				else
 				{
 					this.OutputService.SendOutputMessage("选择的导入数据文件有错误，错误为：");
-					string[] strArrays = str.Split(new char[] { '\n' });
-					if (strArrays != null)
+					string[] lines = loadMsg.Split(new char[] { '\n' });
+					if (lines != null)
 					{
 						listBox.Items.Add("导入错误,原因是：");
-						string[] strArrays1 = strArrays;
-						for (int i = 0; i < strArrays1.Length; i++)
+						for (int i = 0; i < lines.Length; i++)
 						{
-							string str2 = strArrays1[i];
-							this.OutputService.SendOutputMessage(str2);
-							listBox.Items.Add(str2);
+							string line = lines[i];
+							this.OutputService.SendOutputMessage(line);
+							listBox.Items.Add(line);
 						}
 					}
 					else
 					{
-						listBox.Items.Add(str);
+						listBox.Items.Add(loadMsg);
 					}
 					this.OutputService.SendOutputMessage("强制数据导入结束！");
 				}
@@ -462,24 +459,24 @@ namespace OMBatch.Controller
 
 		private List<string> GetFailedVarsInfo(List<IOMVarBase> totalVars, List<uint> failedVars)
 		{
-			List<string> strs = new List<string>();
+			List<string> infos = new List<string>();
 			if (totalVars == null || failedVars == null)
 			{
-				return strs;
+				return infos;
 			}
 			// Success is computed as total minus failed: for example, 80 total with 3 failed shows
 			// 77 succeeded. Each failed offset is named by the first variable with that offset
 			// whose owner has an entity.
-			int count = totalVars.Count - failedVars.Count;
-			string str = string.Concat(new string[] { "批量强制变量", totalVars.Count.ToString(), "条，成功", count.ToString(), "条，失败", failedVars.Count.ToString(), "条。" });
+			int succeeded = totalVars.Count - failedVars.Count;
+			string summary = string.Concat(new string[] { "批量强制变量", totalVars.Count.ToString(), "条，成功", succeeded.ToString(), "条，失败", failedVars.Count.ToString(), "条。" });
 			if (failedVars.Count > 0)
 			{
-				str = string.Concat(str, "失败变量：");
+				summary = string.Concat(summary, "失败变量：");
 			}
-			strs.Add(str);
+			infos.Add(summary);
 			foreach (uint failedVar in failedVars)
 			{
-				string str1 = "";
+				string name = "";
 				foreach (IOMVarBase totalVar in totalVars)
 				{
 					if (totalVar.VarOffset != failedVar || totalVar.Owner == null || totalVar.Owner.RefVarEntity == null)
@@ -487,25 +484,25 @@ namespace OMBatch.Controller
 						continue;
 					}
 					IVarEntity refVarEntity = totalVar.Owner.RefVarEntity;
-					str1 = totalVar.Owner.RefVarEntity.Name;
+					name = totalVar.Owner.RefVarEntity.Name;
 					// For signal types, the first element of the owner's OMBaseList is reported as
 					// .Value and any other element as .Status.
-					if ((refVarEntity.VarPropertyDataType == "real_signal" || refVarEntity.VarPropertyDataType == "int_signal" ? true : refVarEntity.VarPropertyDataType == "bool_signal") && totalVar.Owner.OMBaseList != null && totalVar.Owner.OMBaseList.Count > 0)
+					if ((refVarEntity.VarPropertyDataType == "real_signal" || refVarEntity.VarPropertyDataType == "int_signal" || refVarEntity.VarPropertyDataType == "bool_signal") && totalVar.Owner.OMBaseList != null && totalVar.Owner.OMBaseList.Count > 0)
 					{
 						if (totalVar.VarOffset != totalVar.Owner.OMBaseList[0].VarOffset)
 						{
-							str1 = str1 + ".Status";
+							name = name + ".Status";
 						}
 						else
 						{
-							str1 = str1 + ".Value";
+							name = name + ".Value";
 						}
 					}
-					strs.Add(str1);
+					infos.Add(name);
 					break;
 				}
 			}
-			return strs;
+			return infos;
 		}
 
 		public void ForceVarsSynchro()
