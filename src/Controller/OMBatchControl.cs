@@ -587,14 +587,14 @@ namespace OMBatch.Controller
 				// are written to it before monitoring is switched.
 				CommonFun.DeleteTmpFile(forceVarsSynchroPanel.fileName);
 				List<OMBatchVar> oMBatchVars = this.batchManager.PaserOMBaseToBatchVar(forceVarsSynchroPanel.sync.OMVarBaseLst, null);
-				List<uint> nums = new List<uint>();
+				List<uint> masterOffsets = new List<uint>();
 				foreach (OMVarBase oMVarBase in forceVarsSynchroPanel.sync.OMVarBaseLst)
 				{
-					nums.Add(oMVarBase.VarOffset);
+					masterOffsets.Add(oMVarBase.VarOffset);
 				}
-				int count = forceVarsSynchroPanel.sync.OMVarBaseLst.Count;
-				string empty = "";
-				this.batchManager.SaveBatchVarsToFile(oMBatchVars, forceVarsSynchroPanel.fileName, ref empty);
+				int sendCount = forceVarsSynchroPanel.sync.OMVarBaseLst.Count;
+				string msg = "";
+				this.batchManager.SaveBatchVarsToFile(oMBatchVars, forceVarsSynchroPanel.fileName, ref msg);
 				forceVarsSynchroPanel.Invoke(new MethodInvoker(delegate { forceVarsSynchroPanel.lbl_ForceMode_value.Text = "主站到从站"; }));
 				IOM.IOMDoc iOMDocInstance = this.omService.GetOMDocInstance(false);
 				if (iOMDocInstance.OnlineResut == OnlineResut.SUCCESS)
@@ -610,20 +610,20 @@ namespace OMBatch.Controller
 						if (iOMDocInstance.OnlineResut == OnlineResut.NONE)
 						{
 							this.AddProgressMessage(forceVarsSynchroPanel.listBox, "正在启动从站在线监视！");
-							int num = 0;
+							int standbySlot = 0;
 							if (forceVarsSynchroPanel.sync.uSlot == 7)
 							{
-								num = 8;
+								standbySlot = 8;
 							}
 							if (forceVarsSynchroPanel.sync.uSlot == 8)
 							{
-								num = 7;
+								standbySlot = 7;
 							}
 							// The standby slot is derived from the master's slot: slot 7 gives 8
 							// and slot 8 gives 7. Any other slot leaves 0. The master offsets
 							// collected above are passed along with it.
-							bool flag = this.omService.RunForBatch(forceVarsSynchroPanel.sync.ope, IWorkSpace.AppMode.monitoringMode, int.Parse(num.ToString()), nums);
-							if (flag)
+							bool started = this.omService.RunForBatch(forceVarsSynchroPanel.sync.ope, IWorkSpace.AppMode.monitoringMode, standbySlot, masterOffsets);
+							if (started)
 							{
 								while (true)
 								{
@@ -648,7 +648,7 @@ namespace OMBatch.Controller
 							}
 						}
 					}
-					List<OMBatchVar> oMBatchVars1 = new List<OMBatchVar>();
+					List<OMBatchVar> standbyBatchVars = new List<OMBatchVar>();
 					// Forcing on the standby is attempted only after it reports SUCCESS. The
 					// pauses, and the unforce-all before re-forcing, space out the controller
 					// requests. Changing their order or length changes what the standby holds when
@@ -664,7 +664,7 @@ namespace OMBatch.Controller
 						this.omService.BatchUnForceVars();
 						Thread.Sleep(2000);
 						this.AddProgressMessage(forceVarsSynchroPanel.listBox, "开始同步强制数据！");
-						bool flag1 = false;
+						bool linkFailed = false;
 						// The batch variables were built from the master before the switch. They
 						// are copied into a fresh list and parsed against the document, which now
 						// reflects the standby, so offsets resolve on the current station.
@@ -672,28 +672,27 @@ namespace OMBatch.Controller
 						{
 							foreach (OMBatchVar oMBatchVar in oMBatchVars)
 							{
-								oMBatchVars1.Add(oMBatchVar);
+								standbyBatchVars.Add(oMBatchVar);
 							}
-							List<uint> nums1 = new List<uint>();
-							string empty1 = "";
-							List<IOMVarBase> parsedBases = this.batchManager.PaserBatchVarToOMBase(oMBatchVars1, iOMDocInstance, ref empty1);
+							string parseMsg = "";
+							List<IOMVarBase> parsedBases = this.batchManager.PaserBatchVarToOMBase(standbyBatchVars, iOMDocInstance, ref parseMsg);
 							if (parsedBases != null && parsedBases.Count > 0)
 							{
 								// Passing 0 for total and start sends the whole list as one call
-								// instead of the counted batches used by import. flag1 being true
+								// instead of the counted batches used by import. linkFailed being true
 								// means the network failed, and the count message is replaced
 								// below.
-								nums1 = this.omService.BatchForceVars(parsedBases, 0, 0, out flag1);
+								this.omService.BatchForceVars(parsedBases, 0, 0, out linkFailed);
 							}
 						}
-						string batchVarCountMsg = this.GetBatchVarCountMsg(count);
-						if (flag1)
+						string batchVarCountMsg = this.GetBatchVarCountMsg(sendCount);
+						if (linkFailed)
 						{
 							batchVarCountMsg = "网络异常，同步变量个数请恢复链接后查看!";
 						}
 						// The master offsets are handed on so that, if the user switches back,
 						// monitoring on the master is restarted with the same variable set.
-						this.MessageBoxFun(forceVarsSynchroPanel, iOMDocInstance, batchVarCountMsg, nums);
+						this.MessageBoxFun(forceVarsSynchroPanel, iOMDocInstance, batchVarCountMsg, masterOffsets);
 					}
 				}
 				forceVarsSynchroPanel.Invoke(new MethodInvoker(delegate { forceVarsSynchroPanel.GetCloseBtn().Enabled = true; }));
@@ -727,7 +726,7 @@ namespace OMBatch.Controller
 				this.omService.StopForBatch(IWorkSpace.AppMode.monitoringMode);
 				// Switching back uses the original master slot taken from the sync settings. This
 				// is unlike the swapped slot used for the standby.
-				int num = int.Parse(param.sync.uSlot.ToString());
+				int masterSlot = (int)param.sync.uSlot;
 				// The stop completes asynchronously, as in SynchroThreadFun: the master is
 				// restarted once the document reports NONE.
 				while (omDoc.OnlineResut != OnlineResut.NONE)
@@ -736,7 +735,7 @@ namespace OMBatch.Controller
 				}
 				if (omDoc.OnlineResut == OnlineResut.NONE)
 				{
-					bool flag = this.omService.RunForBatch(param.sync.ope, IWorkSpace.AppMode.monitoringMode, num, masterOfffset);
+					this.omService.RunForBatch(param.sync.ope, IWorkSpace.AppMode.monitoringMode, masterSlot, masterOfffset);
 					this.AddProgressMessage(param.listBox, "正在启动主站在线监视...");
 				}
 				// Polls once a second until the master reports SUCCESS or FAIL. There is no
@@ -779,18 +778,16 @@ namespace OMBatch.Controller
 
 		private string GetBatchVarCountMsg(int sendCount)
 		{
-			int count = 0;
-			int num = 0;
-			count = this.omService.GetOMDocInstance(false).ForceVars.Count;
+			int count = this.omService.GetOMDocInstance(false).ForceVars.Count;
 			// The count still forced after the sync is treated as the number that succeeded. The
 			// difference from the count sent is shown as failed and clamped at 0: for example, 120
 			// sent with 125 forced reports 125 succeeded and 0 failed.
-			num = sendCount - count;
-			if (num < 0)
+			int failed = sendCount - count;
+			if (failed < 0)
 			{
-				num = 0;
+				failed = 0;
 			}
-			string str = string.Concat(new string[] { "变量同步完成!,成功同步强制变量", count.ToString(), "个，失败", num.ToString(), "个" });
+			string str = string.Concat(new string[] { "变量同步完成!,成功同步强制变量", count.ToString(), "个，失败", failed.ToString(), "个" });
 			return str;
 		}
 
@@ -798,19 +795,19 @@ namespace OMBatch.Controller
 		{
 			// The folder is the project file's directory plus vars\force\, for example C:\p\a.prj
 			// becomes C:\p\vars\force\. The folder is created if missing.
-			string[] strArrays = this.workService.GetProjectDoc(null).FilePath.Split(new char[] { '\\' });
-			string empty = string.Empty;
-			for (int i = 0; i < (int)strArrays.Length - 1; i++)
+			string[] parts = this.workService.GetProjectDoc(null).FilePath.Split(new char[] { '\\' });
+			string folder = string.Empty;
+			for (int i = 0; i < parts.Length - 1; i++)
 			{
-				string str = strArrays[i];
-				empty = string.Concat(empty, str, "\\");
+				string str = parts[i];
+				folder = string.Concat(folder, str, "\\");
 			}
-			empty = string.Concat(empty, "vars\\force\\");
-			if (!Directory.Exists(empty))
+			folder = string.Concat(folder, "vars\\force\\");
+			if (!Directory.Exists(folder))
 			{
-				Directory.CreateDirectory(empty);
+				Directory.CreateDirectory(folder);
 			}
-			return empty;
+			return folder;
 		}
 
 		public void AddProgressMessage(System.Windows.Forms.ListBox lstB_ForceProgress, string message)
@@ -833,9 +830,8 @@ namespace OMBatch.Controller
 					lstB_ForceProgress.SelectedIndex = -1;
 				}
 			}
-			catch (Exception exception1)
+			catch (Exception exception)
 			{
-				Exception exception = exception1;
 				// Rethrowing the caught object resets its stack trace to this point.
 				throw exception;
 			}
