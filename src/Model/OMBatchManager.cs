@@ -470,7 +470,7 @@ namespace OMBatch.Model
                     batchvar.DataType = vmdl.VarPropertyDataType;
 
                     // Only the first entry of each name is kept.
-                    if (vmdl != null && !lstBatchVar.Exists(v => v.Name == batchvar.Name))//筛选同名问题
+                    if (!lstBatchVar.Exists(v => v.Name == batchvar.Name))//筛选同名问题
                         lstBatchVar.Add(batchvar);
                 }
             }
